@@ -19,6 +19,7 @@ namespace Tests
 	public abstract class Scene : IDisposable
 	{
 		private readonly List<GameObject> _roots = new List<GameObject>();
+		private GameObject _app = null;
 
 		protected GameObject root(string name, params Type[] components)
 		{
@@ -42,7 +43,11 @@ namespace Tests
 		// A SimpleHttp and its request component under a SimpleHttpApp, found by name as a caller would.
 		protected SimpleHttp simpleHttp<T>(string url, HttpConstans.eHttpReturnType retType, Receiver target, string success) where T : HttpRequest
 		{
-			GameObject obj = child(root("SimpleHttpApp", typeof(SimpleHttpApp)), "http");
+			if (_app == null)
+			{
+				_app = root("SimpleHttpApp", typeof(SimpleHttpApp));
+			}
+			GameObject obj = child(_app, "http");
 			obj.AddComponent<T>().mainUrl = url;
 			obj.AddComponent<SimpleHttp>().retType = retType;
 			obj.GetComponent<SimpleHttp>().uniqueName = "http";
@@ -126,6 +131,13 @@ namespace Tests
 		{
 			string body = new StreamReader(context.Request.InputStream).ReadToEnd();
 			reply(context, 200, context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + "\n" + body);
+		}
+
+		// The header of a PNG, which is all that a texture's size is read from.
+		public static byte[] png(int width, int height)
+		{
+			byte[] header = { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, (byte)width, 0, 0, 0, (byte)height };
+			return header;
 		}
 
 		public static void reply(HttpListenerContext context, int status, string body)
