@@ -94,16 +94,14 @@ namespace simpleWWW
                     return null;
                 }
 
-                // The cast happens before the multiply, so 2.5 seconds becomes 2000 ms.
-                req.Timeout = (int)_timeOut * 1000;
+                req.Timeout = (int)(_timeOut * 1000);
 
                 return getResponseData((HttpWebResponse)req.GetResponse());
 
             }
             catch (WebException ex)
             {
-                // Error bodies are read when the server sent a response, but errMsg always gets
-                // the exception text.
+                // errMsg gets the body of the server's error reply, or the exception text without one.
                 string res = getResponseData((HttpWebResponse)ex.Response);
 
                 if(string.IsNullOrEmpty(res))
@@ -112,7 +110,7 @@ namespace simpleWWW
                 }
                 else
                 {
-                    errMsg = ex.Message;
+                    errMsg = res;
                 }
 
                 // Null means failure; errMsg holds the reason.
