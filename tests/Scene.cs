@@ -92,6 +92,7 @@ namespace Tests
 		public void onTextureSuccess(string userId, string url, Texture2D tex) { result = userId + " " + url + " " + tex.width; called = true; }
 		public void onTimer(simpleWWW.Timer timer) { called = true; }
 		public int count(string data) { return 0; }
+		public void SendMessageUpwards(string message) { }
 		public string name { set { } }
 	}
 
