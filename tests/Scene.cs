@@ -137,8 +137,7 @@ namespace Tests
 		// The header of a PNG, which is all that a texture's size is read from.
 		public static byte[] png(int width, int height)
 		{
-			byte[] header = { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, (byte)width, 0, 0, 0, (byte)height };
-			return header;
+			return new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, (byte)width, 0, 0, 0, (byte)height };
 		}
 
 		public static void reply(HttpListenerContext context, int status, string body)
