@@ -140,8 +140,8 @@ namespace simpleWWW
         protected virtual void onFailHttp(HttpConstans.eHttpError error, string message)
         {
             // 通常の Delegate 呼び
-            onHttpFail eFail = createFailDelegate<onHttpFail>();
-            if (eFail != null) { eFail(HttpConstans.makeErrorMessage(error, message)); }
+            onHttpFail fn = createFailDelegate<onHttpFail>();
+            if (fn != null) { fn(HttpConstans.makeErrorMessage(error, message)); }
 
             // イベント呼び
             if (eHttpFail != null) { eHttpFail(HttpConstans.makeErrorMessage(error, message)); }

@@ -51,9 +51,9 @@ namespace simpleWWW
             base.onSuccessHttp(data);
 
             // 通常の Delegate 呼び
-            onTextureSuccess eSuccess = createSuccessDelegate<onTextureSuccess>();
+            onTextureSuccess fn = createSuccessDelegate<onTextureSuccess>();
             // The cast assumes data is a Texture2D or null, which HttpTexture produces.
-            if (eSuccess != null) { eSuccess(_userId, _textureUrl, (Texture2D)data); }
+            if (fn != null) { fn(_userId, _textureUrl, (Texture2D)data); }
 
             // イベント呼び
             if (eTextureSuccess != null) { eTextureSuccess(_userId, _textureUrl, (Texture2D)data); }
@@ -62,10 +62,10 @@ namespace simpleWWW
         {
             // 通常の Delegate 呼び
 
-            onHttpFail eFail = createFailDelegate<onHttpFail>();
+            onHttpFail fn = createFailDelegate<onHttpFail>();
             // The inspector delegate gets only the formatted message, while the event gets the
             // user id, URL, error and raw message.
-            if (eFail != null) { eFail(HttpConstans.makeErrorMessage(error, message)); }
+            if (fn != null) { fn(HttpConstans.makeErrorMessage(error, message)); }
 
             // イベント呼び
             if (eTextureFail != null) { eTextureFail(_userId, _textureUrl, error, message); }
