@@ -29,19 +29,19 @@ namespace simpleWWW
 		
 		public static List<Method> getMethodList(GameObject target, Type returnType, List<Type> parameters)
 		{
-			MonoBehaviour[] idles = target.GetComponents<MonoBehaviour>();
+			MonoBehaviour[] behaviours = target.GetComponents<MonoBehaviour>();
 			
 			List<Method> list = new List<Method>();
-			for (int i = 0; i < idles.Length; i++) 
+			for (int i = 0; i < behaviours.Length; i++) 
 			{
-				MonoBehaviour idle = idles[i];
+				MonoBehaviour behaviour = behaviours[i];
 				
-				if (idle == null) 
+				if (behaviour == null) 
 				{ 
 					continue; 
 				}
 				
-				MethodInfo[] infos = idle.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance);
+				MethodInfo[] infos = behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance);
 				
 				foreach (MethodInfo method in infos)
 				{	
@@ -53,7 +53,7 @@ namespace simpleWWW
 					ParameterInfo[] paramInfos = method.GetParameters();
 					if (!equalParameters(parameters, paramInfos)) continue;
 					Method info = new Method();
-					info.target =idle;
+					info.target =behaviour;
 					info.name = method.Name;
 					list.Add(info);
 				}

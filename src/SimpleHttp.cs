@@ -46,18 +46,18 @@ namespace simpleWWW
 		
 		public override bool request ()
 		{
-			HttpRequest oWWW = gameObject.GetComponent<HttpRequest>();
-			if (oWWW == null)
+			HttpRequest httpReq = gameObject.GetComponent<HttpRequest>();
+			if (httpReq == null)
 			{
 				return false;
 			}
 			
 			//HttpRequest로부터 온 이벤트 처리..
-			oWWW.eSuccess += new HttpRequest.onSuccess(successHttp);
-			oWWW.eFail += new HttpRequest.onFail(failHttp);
+			httpReq.eSuccess += new HttpRequest.onSuccess(successHttp);
+			httpReq.eFail += new HttpRequest.onFail(failHttp);
 			
 			//요청..
-			return oWWW.request ();
+			return httpReq.request ();
 		}
 		
 		//성공반환 delegate 파라메터 생성..

@@ -40,10 +40,10 @@ namespace simpleWWW
                 }
             }
 
-            HttpConstans.HttpParam pp = new HttpConstans.HttpParam();
-            pp.key = k;
-            pp.data = v;
-            _parameters.Add(pp);
+            HttpConstans.HttpParam newParam = new HttpConstans.HttpParam();
+            newParam.key = k;
+            newParam.data = v;
+            _parameters.Add(newParam);
 
             return true;
         }
