@@ -388,7 +388,7 @@ namespace simpleWWW
 			T obj = newObject.GetComponent<T>();
 			obj.setAutoDetach(autoDetach);
 
-			return newObject.GetComponent<T>();
+			return obj;
 		}		
 		
 		protected void detachHttpObject()

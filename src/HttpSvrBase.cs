@@ -83,12 +83,7 @@ namespace simpleWWW
             // through getMainUrl.
             obj.mainUrl = getMainUrl();
             obj.subUrl = subUrl;
-            bool result = obj.request();
-            if (result == false)
-            {
-                return false;
-            }
-            return true;
+            return obj.request();
         }
         //------------------------------------------------------------------------------------------
         protected T getHttpApp<T>() where T : HttpApp
