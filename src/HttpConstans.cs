@@ -83,9 +83,9 @@ namespace simpleWWW
 				{
 					builder.Append("&");
 				}
-				builder.Append(p.key);
+				builder.Append(System.Uri.EscapeDataString(p.key));
 				builder.Append("=");
-				builder.Append(p.data);
+				builder.Append(System.Uri.EscapeDataString(p.data));
 			}
 			return builder.ToString();			
 		}

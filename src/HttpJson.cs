@@ -7,6 +7,8 @@ namespace simpleWWW
 	{
 		protected override object processData(string data, Texture2D tex)
         {
+            if (tex != null) { Destroy(tex); }
+
             // Empty or null text yields null, so a failed or empty body never reaches the JSON
             // decoder.
             if (string.IsNullOrEmpty(data)) { return null; }

@@ -276,12 +276,14 @@ namespace simpleWWW
 			{
 				requestResult(null, null, HttpConstans.eHttpError.FAIL, www.error);
 			}
+			www.Dispose();
 			
 			yield return true;
 		}
 		
 		virtual protected object processData(string data, Texture2D tex)
 		{
+			if (tex != null) { Destroy(tex); }
 			return data;
 		}
 		

@@ -26,7 +26,10 @@ namespace simpleWWW
 							Debug.LogError("Problem during the creation of " + typeof(T).ToString());
 						}  
 					}  
-					_instance.Init();  
+					else
+					{
+						_instance.Init();  
+					}
 				}  
 				return _instance;  
 			}  

@@ -53,6 +53,8 @@ namespace simpleWWW
 			}
 			
 			//HttpRequest로부터 온 이벤트 처리..
+			httpReq.eSuccess -= new HttpRequest.onSuccess(successHttp);
+			httpReq.eFail -= new HttpRequest.onFail(failHttp);
 			httpReq.eSuccess += new HttpRequest.onSuccess(successHttp);
 			httpReq.eFail += new HttpRequest.onFail(failHttp);
 			

@@ -131,10 +131,12 @@ namespace simpleWWW
             if (response == null) { return null; }
 
             Stream stream = response.GetResponseStream();
-            // Decoding uses the platform default encoding, not the charset of the response.
-            StreamReader reader = new StreamReader(stream, Encoding.Default);
+            StreamReader reader = new StreamReader(stream, Encoding.UTF8);
 
-            return reader.ReadToEnd();
+            string data = reader.ReadToEnd();
+            reader.Close();
+            response.Close();
+            return data;
         }
 
     }

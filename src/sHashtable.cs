@@ -80,7 +80,21 @@ namespace simpleWWW
 			ICloneable cloneable = value as ICloneable;
 			if (cloneable != null) 
 			{
-				return cloneable.Clone();
+				object copy = cloneable.Clone();
+				IList list = copy as IList;
+				for (int i = 0; list != null && !list.IsReadOnly && i < list.Count; i++)
+				{
+					list[i] = copyValue(list[i]);
+				}
+				IDictionary dictionary = copy as IDictionary;
+				if (dictionary != null && !dictionary.IsReadOnly)
+				{
+					foreach (object key in new ArrayList(dictionary.Keys))
+					{
+						dictionary[key] = copyValue(dictionary[key]);
+					}
+				}
+				return copy;
 			}
 			return value;
 		}

@@ -13,17 +13,24 @@ namespace Tests
 		{
 			using (TestServer server = new TestServer(TestServer.echo))
 			{
+				Application.platform = RuntimePlatform.WindowsEditor;
 				Receiver target = receiver();
 				SimpleHttp http = simpleHttp<HttpRequest>(server.url + "hello", HttpConstans.eHttpReturnType.STRING, target, "onString");
 				http.gameObject.GetComponent<HttpRequest>().addParams("a", "1");
+				http.gameObject.GetComponent<HttpRequest>().addParams("b", "x y&z=1");
 				string raised = null;
-				http.eStringHttp += data => raised = data;
+				int raisedCount = 0;
+				http.eStringHttp += data => { raised = data; raisedCount++; };
 
 				Assert.True(http.request());
 				runUntil(() => target.called);
+				target.called = false;
+				Assert.True(http.request());
+				runUntil(() => target.called);
 
-				Assert.Equal("GET /hello?a=1\n", target.result);
+				Assert.Equal("GET /hello?a=1&b=x%20y%26z%3D1\n", target.result);
 				Assert.Equal(target.result, raised);
+				Assert.Equal(2, raisedCount);
 				Assert.Null(SimpleHttpApp.getHttp("unknown"));
 			}
 		}

@@ -39,7 +39,7 @@ namespace Tests
 			sHashtable table = new sHashtable();
 			table.add("n", 2.0);
 			table.add("n", 3.0);
-			table.set("list", new ArrayList { 1 });
+			table.set("list", new ArrayList { 1, inner });
 			table.set("inner", inner);
 			table["none"] = null;
 
@@ -55,6 +55,7 @@ namespace Tests
 			Assert.Equal(1, copy.get<sHashtable>("inner").get<int>("x"));
 			Assert.NotSame(table["list"], copy["list"]);
 			Assert.Equal(table["list"], copy["list"]);
+			Assert.NotSame(inner, ((ArrayList)copy["list"])[1]);
 
 			TextWriter console = Console.Out;
 			StringWriter log = new StringWriter();
@@ -175,7 +176,7 @@ namespace Tests
 			{
 				Assert.Equal("[Singleton]Tests.Counter", counter.gameObject.name);
 				Assert.Same(counter, Counter.instance);
-				Assert.True(counter.inits > 0);
+				Assert.Equal(1, counter.inits);
 			}
 			finally
 			{

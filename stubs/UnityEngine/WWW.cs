@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -13,6 +14,7 @@ namespace UnityEngine
 		private static readonly HttpClient	_client		= new HttpClient();
 		private static readonly byte[]		_png		= { 137, 80, 78, 71, 13, 10, 26, 10 };
 
+		private readonly CancellationTokenSource	_cancel	= new CancellationTokenSource();
 		private readonly Task		_task;
 		private byte[]				_bytes				= null;
 		private string				_error				= null;
@@ -32,8 +34,8 @@ namespace UnityEngine
 			try
 			{
 				HttpResponseMessage response = form == null
-					? await _client.GetAsync(url).ConfigureAwait(false)
-					: await _client.PostAsync(url, form.content()).ConfigureAwait(false);
+					? await _client.GetAsync(url, _cancel.Token).ConfigureAwait(false)
+					: await _client.PostAsync(url, form.content(), _cancel.Token).ConfigureAwait(false);
 				_bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 				if (!response.IsSuccessStatusCode)
 				{
@@ -44,6 +46,12 @@ namespace UnityEngine
 			{
 				_error = e.Message;
 			}
+		}
+
+		// Stops a transfer that is still running.
+		public void Dispose()
+		{
+			_cancel.Cancel();
 		}
 
 		public bool isDone
