@@ -82,9 +82,12 @@ namespace simpleWWW
 			{
 				object copy = cloneable.Clone();
 				IList list = copy as IList;
-				for (int i = 0; list != null && !list.IsReadOnly && i < list.Count; i++)
+				if (list != null && !list.IsReadOnly)
 				{
-					list[i] = copyValue(list[i]);
+					for (int i = 0; i < list.Count; i++)
+					{
+						list[i] = copyValue(list[i]);
+					}
 				}
 				IDictionary dictionary = copy as IDictionary;
 				if (dictionary != null && !dictionary.IsReadOnly)
